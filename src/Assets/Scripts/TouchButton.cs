@@ -33,6 +33,7 @@ public class TouchButton : MonoBehaviour,
                 break;
             case ButtonType.Fire:
                 if (pressed) MobileInput.fireDown = true;
+                MobileInput.fireHeld = pressed;
                 break;
         }
     }

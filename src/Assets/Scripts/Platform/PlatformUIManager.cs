@@ -21,7 +21,7 @@ public class PlatformUIManager : MonoBehaviour
     {
         get
         {
-            return false;
+            return Application.isMobilePlatform || (Instance != null && Instance.editorForceMobile);
         }
     }
 
