@@ -44,7 +44,11 @@ namespace UnityEngine
 
     public static class JsonUtility
     {
-        internal static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
+        internal static readonly JsonSerializerOptions options = new JsonSerializerOptions
+        {
+            IncludeFields = true,
+            Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping
+        };
         public static string ToJson(object obj) => JsonSerializer.Serialize(obj, obj.GetType(), options);
         public static T FromJson<T>(string json) => JsonSerializer.Deserialize<T>(json, options);
     }

@@ -32,6 +32,7 @@ namespace UnityEngine
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<Invocation> invocations = new List<Invocation>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
+        static readonly Dictionary<Type, int> executionOrders = new Dictionary<Type, int>();
 
         // ---------------- the host's calls ----------------
 
@@ -106,8 +107,8 @@ namespace UnityEngine
 
         public static void SetKey(KeyCode key, bool held)
         {
-            if (held) Input.held.Add(key);
-            else Input.held.Remove(key);
+            if (held ? Input.held.Add(key) : Input.held.Remove(key))
+                (held ? Input.pressed : Input.released).Add(key);
         }
 
         /// <summary>Moves the mouse by delta in the next frame.</summary>
@@ -145,9 +146,14 @@ namespace UnityEngine
             if (c is Collider col) colliders.Add(col);
         }
 
-        static IEnumerable<Behaviour> Live() =>
-            behaviours.Where(b => b).OrderBy(b => b.GetType().GetCustomAttribute<DefaultExecutionOrder>()?.order ?? 0)
-                .ThenBy(b => b.order).ToList();
+        static IEnumerable<Behaviour> Live() => behaviours.Where(b => b).OrderBy(b => ExecutionOrder(b.GetType())).ThenBy(b => b.order).ToList();
+
+        static int ExecutionOrder(Type type)
+        {
+            if (!executionOrders.TryGetValue(type, out int order))
+                executionOrders[type] = order = type.GetCustomAttribute<DefaultExecutionOrder>()?.order ?? 0;
+            return order;
+        }
 
         internal static void AwakeTree(GameObject go)
         {

@@ -25,8 +25,9 @@ namespace UnityEngine
 
     public static class Input
     {
-        internal static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
-        static HashSet<KeyCode> previous = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+        // Presses and releases the host made since the last frame show as down and up in the next.
+        internal static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), pressed = new HashSet<KeyCode>(), released = new HashSet<KeyCode>();
+        static HashSet<KeyCode> down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
         internal static Vector2 mouseDelta;
         internal static readonly List<Touch> touches = new List<Touch>();
 
@@ -57,15 +58,14 @@ namespace UnityEngine
 
         internal static void BeginFrame()
         {
-            down = new HashSet<KeyCode>(held);
-            down.ExceptWith(previous);
-            up = new HashSet<KeyCode>(previous);
-            up.ExceptWith(held);
+            down = new HashSet<KeyCode>(pressed);
+            up = new HashSet<KeyCode>(released);
+            pressed.Clear();
+            released.Clear();
         }
 
         internal static void EndFrame()
         {
-            previous = new HashSet<KeyCode>(held);
             mouseDelta = Vector2.zero;
             touches.Clear();
         }
@@ -73,9 +73,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             held.Clear();
-            previous.Clear();
-            down.Clear();
-            up.Clear();
+            BeginFrame();
             EndFrame();
         }
     }

@@ -113,6 +113,9 @@ public class WarehouseUI : MonoBehaviour
                 nameText.color = item.data.GetRarityColor();
             }
 
+            Text valueText = slot.transform.Find("Value")?.GetComponent<Text>();
+            if (valueText != null) valueText.text = item.data.value.ToString();
+
             Text qtyText = slot.transform.Find("Qty")?.GetComponent<Text>();
             if (qtyText != null) qtyText.text = $"x{item.quantity}";
 
