@@ -100,8 +100,17 @@ public class PlayTests
         Game.Touch(1, TouchPhase.Began, 1600f, 300f);
         Assert.Equal("29 / 30", Game.Text("AmmoText"));
         Game.Touch(1, TouchPhase.Ended, 1600f, 300f);
-        Game.Touch(2, TouchPhase.Began, 1400f, 150f);
+        Game.Touch(2, TouchPhase.Began, 1400f, 450f);
+        Assert.Equal("换弹中...", Game.Text("AmmoText"));
+        Game.Touch(3, TouchPhase.Began, 1800f, 450f);
+        Game.Wait(0.2f);
+        Assert.True(Game.Player.position.y > 1.5f);
+        Game.Wait(1f);
+        Game.Touch(4, TouchPhase.Began, 1400f, 150f);
         Assert.True(Game.Shown("ContainerLootPanel"));
+        Game.Click("ContainerLootPanel/CloseButton");
+        Game.Click("BackpackBtn");
+        Assert.True(Game.Shown("BackpackPanel"));
     }
 
     [Fact]

@@ -67,7 +67,7 @@ public class WarehouseSystem : MonoBehaviour
     }
 
     // 将仓库保存至本地（与背包相同的序列化格式）
-    public void SaveWarehouse()
+    void SaveWarehouse()
     {
         var serializableList = new InventorySystem.SerializedList();
         serializableList.items = new List<InventorySystem.SerializedItem>();
@@ -81,7 +81,7 @@ public class WarehouseSystem : MonoBehaviour
     }
 
     // 从本地加载仓库，按物资名从 ItemDatabase 查找
-    public void LoadWarehouse()
+    void LoadWarehouse()
     {
         items.Clear();
         string json = PlayerPrefs.GetString(WarehouseKey, "");
