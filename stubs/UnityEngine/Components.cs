@@ -95,10 +95,9 @@ namespace UnityEngine.EventSystems
         public Vector2 delta;
     }
 
-    public interface IEventSystemHandler { }
-    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
-    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
-    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
+    public interface IPointerDownHandler { void OnPointerDown(PointerEventData eventData); }
+    public interface IPointerUpHandler { void OnPointerUp(PointerEventData eventData); }
+    public interface IDragHandler { void OnDrag(PointerEventData eventData); }
 }
 
 namespace UnityEngine.UI
@@ -118,8 +117,6 @@ namespace UnityEngine.UI
     public class Text : Graphic
     {
         public string text = "";
-        public Font font;
-        public int fontSize = 14;
     }
 
     public class Button : Behaviour
@@ -167,7 +164,6 @@ namespace UnityEngine.Video
         /// <summary>Raised once the clip's length has played.</summary>
         public event EventHandler loopPointReached;
 
-        public bool isPlaying => playing;
         public void Play() => playing = true;
         public void Stop() { playing = false; time = 0; }
 

@@ -92,7 +92,6 @@ namespace UnityEngine
         public Collider collider { get; internal set; }
         public Vector3 point { get; internal set; }
         public Vector3 normal { get; internal set; }
-        public float distance { get; internal set; }
     }
 
     public static class Physics
@@ -132,7 +131,7 @@ namespace UnityEngine
                 else normal.z = -Mathf.Sign(dir.z);
                 best = near;
                 found = true;
-                hitInfo = new RaycastHit { collider = c, point = origin + dir * near, normal = normal, distance = near };
+                hitInfo = new RaycastHit { collider = c, point = origin + dir * near, normal = normal };
             }
             return found;
         }
