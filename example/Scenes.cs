@@ -107,7 +107,7 @@ public static class Scenes
 
         // 移动端控件：按钮都在屏幕右侧，左侧 40% 留给摇杆
         var controls = UI(root.transform, "MobileControls");
-        var controlsRect = (RectTransform)controls.transform;
+        var controlsRect = Rect(controls);
         controlsRect.anchorMin = Vector2.zero;
         controlsRect.anchorMax = Vector2.one;
         controlsRect.sizeDelta = Vector2.zero;
