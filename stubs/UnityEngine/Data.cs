@@ -69,7 +69,6 @@ namespace UnityEngine
             {
                 asset = ScriptableObject.CreateInstance(type);
                 asset.name = name;
-                loaded[(path, type)] = asset;
                 using (var doc = JsonDocument.Parse(File.ReadAllText(file + ".json")))
                     foreach (var field in doc.RootElement.EnumerateObject())
                     {
