@@ -50,18 +50,21 @@ public class MenuTests
         Game.Click("SettingsButton");
         Assert.Equal("帧率: 无限制", Game.Text("SettingsPanel/FpsButton/Text"));
         Game.Click("FpsButton");
-        Game.Click("FpsDropdown/Fps60");
+        Game.Click("FpsDropdown/Fps30");
         Assert.True(Game.Shown("SettingsPanel/FpsConfirmPanel"));
         Game.Click("FpsConfirmPanel/ApplyBtn");
-        Assert.Equal(60, PlayerPrefs.GetInt("TargetFPS"));
-        Assert.Equal(60, Application.targetFrameRate);
-        Assert.Equal("帧率: 60", Game.Text("SettingsPanel/FpsButton/Text"));
+        Assert.Equal(30, PlayerPrefs.GetInt("TargetFPS"));
+        Assert.Equal("帧率: 30", Game.Text("SettingsPanel/FpsButton/Text"));
+        Game.Wait(2f);
+        Assert.Equal("FPS: 30", Game.Text("FPSText"));
 
         Game.Click("FpsButton");
         Game.Click("FpsDropdown/Fps144");
         Game.Click("FpsConfirmPanel/CancelBtn");
-        Assert.Equal(60, PlayerPrefs.GetInt("TargetFPS"));
-        Assert.Equal("帧率: 60", Game.Text("SettingsPanel/FpsButton/Text"));
+        Assert.Equal(30, PlayerPrefs.GetInt("TargetFPS"));
+        Assert.Equal("帧率: 30", Game.Text("SettingsPanel/FpsButton/Text"));
+        Game.Wait(1f);
+        Assert.Equal("FPS: 30", Game.Text("FPSText"));
     }
 
     [Fact]

@@ -63,11 +63,11 @@ namespace UnityEngine
             LoadNow(pendingScene ?? firstScene);
         }
 
-        /// <summary>Runs one frame of 1/60 s.</summary>
+        /// <summary>Runs one frame of 1 / Application.targetFrameRate s, or 1/60 s while it is -1 (unlimited).</summary>
         public static void Frame()
         {
             Input.BeginFrame();
-            Time.Advance(1f / 60f);
+            Time.Advance(1f / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 60));
 
             List<Behaviour> waiting;
             while ((waiting = Live().Where(b => !b.started && b.isActiveAndEnabled).ToList()).Count > 0)
@@ -102,7 +102,7 @@ namespace UnityEngine
         /// <summary>Runs frames for the given seconds of unscaled time.</summary>
         public static void Run(float seconds)
         {
-            for (int i = Mathf.RoundToInt(seconds * 60f); i > 0; i--) Frame();
+            for (double passed = 0; passed < seconds - 0.0001; passed += Time.unscaledDeltaTime) Frame();
         }
 
         public static void SetKey(KeyCode key, bool held)
