@@ -45,6 +45,24 @@ public class PlayTests
         Assert.Equal("换弹中...", Game.Text("AmmoText"));
         Game.Wait(2f);
         Assert.Equal("30 / 30", Game.Text("AmmoText"));
+
+        // 点击屏幕上的跳跃按钮只跳，不开火
+        Input.mousePosition = new Vector3(1800f, 450f, 0f);
+        Game.Key(KeyCode.Mouse0);
+        Input.mousePosition = new Vector3(960f, 540f, 0f);
+        Assert.Equal("30 / 30", Game.Text("AmmoText"));
+        Assert.True(Game.Player.position.y > 1f);
+        Game.Wait(1f);
+
+        // 打在缩放过的墙上，弹孔大小不随墙的缩放变形
+        Object.FindObjectOfType<Shooting>().bulletHoleMaterial = new Material(Shader.Find("Standard"));
+        Game.SendEnemiesAway();
+        var wall = new GameObject("Wall", typeof(BoxCollider));
+        wall.transform.position = new Vector3(0f, 1.6f, 4f);
+        wall.transform.localScale = new Vector3(4f, 3f, 0.5f);
+        Game.Key(KeyCode.Mouse0);
+        Transform hole = wall.transform.Find("BulletHole");
+        Assert.Equal((Vector3.one * 0.2f).ToString(), hole.lossyScale.ToString());
     }
 
     [Fact]

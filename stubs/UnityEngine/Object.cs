@@ -187,11 +187,17 @@ namespace UnityEngine
         {
             Vector3 worldPosition = position;
             Quaternion worldRotation = rotation;
+            Vector3 worldScale = lossyScale;
             bool wasActive = gameObject.activeInHierarchy;
             parentTransform?.children.Remove(this);
             parentTransform = newParent;
             newParent?.children.Add(this);
-            if (worldPositionStays) { position = worldPosition; rotation = worldRotation; }
+            if (worldPositionStays)
+            {
+                position = worldPosition;
+                rotation = worldRotation;
+                localScale = newParent == null ? worldScale : Vector3.Divide(worldScale, newParent.lossyScale);
+            }
             if (!wasActive && gameObject.activeInHierarchy) Host.AwakeTree(gameObject);
         }
 

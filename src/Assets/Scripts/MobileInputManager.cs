@@ -75,7 +75,7 @@ public class MobileInputManager : MonoBehaviour
                 else { MobileInput.fireDown = true; pcFiring = true; }
             }
             if (mouseUp) pcFiring = false;
-            if (pcFiring || mouseHeld) MobileInput.fireHeld = true;
+            if (pcFiring) MobileInput.fireHeld = true;
 
             // 键盘备用 + 冲刺按住
             if (Input.GetKeyDown(KeyCode.Space)) MobileInput.jumpDown = true;

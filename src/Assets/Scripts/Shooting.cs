@@ -122,10 +122,10 @@ public class Shooting : MonoBehaviour
 
         GameObject holeObj = GameObject.CreatePrimitive(PrimitiveType.Quad);
         holeObj.name = "BulletHole";
-        holeObj.transform.SetParent(hit.collider.transform, false);
         holeObj.transform.position = hit.point + hit.normal * 0.01f;
         holeObj.transform.rotation = Quaternion.LookRotation(-hit.normal);
         holeObj.transform.localScale = Vector3.one * bulletHoleSize;
+        holeObj.transform.SetParent(hit.collider.transform, true);
 
         Collider col = holeObj.GetComponent<Collider>();
         if (col != null) Destroy(col);
