@@ -129,29 +129,29 @@ public class GameSceneSetup : MonoBehaviour
 
             if (openSafeClip != null)
             {
-                AudioSource openSafeAlias = lootUI.gameObject.AddComponent<AudioSource>();
-                openSafeAlias.clip = openSafeClip;
-                openSafeAlias.playOnAwake = false;
-                openSafeAlias.volume = 0.7f;
-                lootUI.openSafeAudio = openSafeAlias;
+                AudioSource openSafeAudioSource = lootUI.gameObject.AddComponent<AudioSource>();
+                openSafeAudioSource.clip = openSafeClip;
+                openSafeAudioSource.playOnAwake = false;
+                openSafeAudioSource.volume = 0.7f;
+                lootUI.openSafeAudio = openSafeAudioSource;
             }
 
             if (searchClip != null)
             {
-                AudioSource searchAlias = lootUI.gameObject.AddComponent<AudioSource>();
-                searchAlias.clip = searchClip;
-                searchAlias.playOnAwake = false;
-                searchAlias.volume = 0.4f;
-                lootUI.searchAudio = searchAlias;
+                AudioSource searchAudioSource = lootUI.gameObject.AddComponent<AudioSource>();
+                searchAudioSource.clip = searchClip;
+                searchAudioSource.playOnAwake = false;
+                searchAudioSource.volume = 0.4f;
+                lootUI.searchAudio = searchAudioSource;
             }
 
             if (pickUpClip != null)
             {
-                AudioSource isAlias = lootUI.gameObject.AddComponent<AudioSource>();
-                isAlias.clip = pickUpClip;
-                isAlias.playOnAwake = false;
-                isAlias.volume = 0.7f;
-                lootUI.pickUpAudio = isAlias;
+                AudioSource pickUpAudioSource = lootUI.gameObject.AddComponent<AudioSource>();
+                pickUpAudioSource.clip = pickUpClip;
+                pickUpAudioSource.playOnAwake = false;
+                pickUpAudioSource.volume = 0.7f;
+                lootUI.pickUpAudio = pickUpAudioSource;
             }
         }
 
@@ -237,11 +237,11 @@ public class GameSceneSetup : MonoBehaviour
             AudioClip warehousePickUpClip = Resources.Load<AudioClip>("Audio/pick_up");
             if (warehousePickUpClip != null)
             {
-                AudioSource warehousePickUpAlias = warehouseUI.gameObject.AddComponent<AudioSource>();
-                warehousePickUpAlias.clip = warehousePickUpClip;
-                warehousePickUpAlias.playOnAwake = false;
-                warehousePickUpAlias.volume = 0.7f;
-                warehouseUI.pickUpAudio = warehousePickUpAlias;
+                AudioSource warehousePickUpAudioSource = warehouseUI.gameObject.AddComponent<AudioSource>();
+                warehousePickUpAudioSource.clip = warehousePickUpClip;
+                warehousePickUpAudioSource.playOnAwake = false;
+                warehousePickUpAudioSource.volume = 0.7f;
+                warehouseUI.pickUpAudio = warehousePickUpAudioSource;
             }
 
             // 注入仓库出售确认面板
@@ -273,14 +273,14 @@ public class GameSceneSetup : MonoBehaviour
         Transform gunTransform = player.transform.Find("Main Camera/Gun");
         if (shooting != null && gunTransform != null)
         {
-            AudioSource shotSoundObj = gunTransform.GetComponent<AudioSource>();
-            if (shotSoundObj == null)
+            AudioSource shotAudioSource = gunTransform.GetComponent<AudioSource>();
+            if (shotAudioSource == null)
             {
-                shotSoundObj = gunTransform.gameObject.AddComponent<AudioSource>();
+                shotAudioSource = gunTransform.gameObject.AddComponent<AudioSource>();
             }
-            shotSoundObj.clip = shotSoundClip;
-            shotSoundObj.playOnAwake = false;
-            shooting.shotSound = shotSoundObj;
+            shotAudioSource.clip = shotSoundClip;
+            shotAudioSource.playOnAwake = false;
+            shooting.shotSound = shotAudioSource;
             shooting.bulletHoleMaterial = bulletHoleMat;
             shooting.ammoText = canvasMobile.Find("AmmoText")?.GetComponent<Text>();
             shooting.currentAmmo = shooting.magazineSize;
