@@ -56,14 +56,14 @@ public class GameSceneSetup : MonoBehaviour
 
         // 4. 根据平台激活相应的 Canvas
         bool isMobile = PlatformUIManager.IsMobile;
-        Transform canvasMobile = isMobile ? gameRoot.transform.Find("Canvas_Mobile") : gameRoot.transform.Find("Canvas_PC");
-        if (canvasMobile == null)
-            canvasMobile = gameRoot.transform.Find("Canvas_Mobile"); // 保底
+        Transform activeCanvas = isMobile ? gameRoot.transform.Find("Canvas_Mobile") : gameRoot.transform.Find("Canvas_PC");
+        if (activeCanvas == null)
+            activeCanvas = gameRoot.transform.Find("Canvas_Mobile"); // 保底
         Transform canvasOther = isMobile ? gameRoot.transform.Find("Canvas_PC") : gameRoot.transform.Find("Canvas_Mobile");
 
         if (canvasOther != null) canvasOther.gameObject.SetActive(false);
 
-        Canvas uiCanvas = canvasMobile.GetComponent<Canvas>();
+        Canvas uiCanvas = activeCanvas.GetComponent<Canvas>();
         if (uiCanvas != null)
         {
             uiCanvas.gameObject.SetActive(true);
@@ -81,13 +81,13 @@ public class GameSceneSetup : MonoBehaviour
         PlayerController pc = player.GetComponent<PlayerController>();
 
         // 引用玩家血量 UI
-        Transform playerHealthBar = canvasMobile.Find("PlayerHealthBar");
+        Transform playerHealthBar = activeCanvas.Find("PlayerHealthBar");
         pc.healthBarFill = playerHealthBar?.Find("Fill")?.GetComponent<Image>();
         pc.healthText = playerHealthBar?.Find("HealthText")?.GetComponent<Text>();
 
         // 引用死亡面板及重生按钮
-        pc.deathPanel = canvasMobile.Find("DeathPanel")?.gameObject;
-        pc.respawnButton = canvasMobile.Find("DeathPanel/RespawnButton")?.GetComponent<Button>();
+        pc.deathPanel = activeCanvas.Find("DeathPanel")?.gameObject;
+        pc.respawnButton = activeCanvas.Find("DeathPanel/RespawnButton")?.GetComponent<Button>();
 
         // 引用移动端虚拟控制 UI（只有移动端有，PC 端设为 null）
         pc.mobileControls = isMobile ? mobileControls?.gameObject : null;
@@ -120,7 +120,7 @@ public class GameSceneSetup : MonoBehaviour
         pc.runAudio = runAudioSource;
 
         // 5.8 从 Resources 加载搜索相关音效
-        ContainerLootUI lootUI = canvasMobile.GetComponent<ContainerLootUI>();
+        ContainerLootUI lootUI = activeCanvas.GetComponent<ContainerLootUI>();
         if (lootUI != null)
         {
             AudioClip openSafeClip = Resources.Load<AudioClip>("Audio/开保险箱");
@@ -171,17 +171,17 @@ public class GameSceneSetup : MonoBehaviour
             inventorySystem.equippedBackpack = normalBackpack;
 
         // 背包UI
-        BackpackUI backpackUI = canvasMobile.GetComponent<BackpackUI>();
+        BackpackUI backpackUI = activeCanvas.GetComponent<BackpackUI>();
         if (backpackUI != null)
         {
-            backpackUI.backpackPanel = canvasMobile.Find("BackpackPanel")?.gameObject;
-            backpackUI.closeButton = canvasMobile.Find("BackpackPanel/CloseButton")?.GetComponent<Button>();
-            backpackUI.backpackIcon = canvasMobile.Find("BackpackPanel/BackpackInfo/BackpackIcon")?.GetComponent<Image>();
-            backpackUI.backpackName = canvasMobile.Find("BackpackPanel/BackpackInfo/BackpackName")?.GetComponent<Text>();
-            backpackUI.capacityText = canvasMobile.Find("BackpackPanel/BackpackInfo/CapacityText")?.GetComponent<Text>();
-            backpackUI.capacityBar = canvasMobile.Find("BackpackPanel/BackpackInfo/CapacityBarBg/CapacityBar")?.GetComponent<Image>();
-            backpackUI.itemListContainer = canvasMobile.Find("BackpackPanel/ItemScrollView/Content")?.GetComponent<RectTransform>();
-            backpackUI.itemSlotPrefab = canvasMobile.Find("ItemSlotPrefab")?.gameObject;
+            backpackUI.backpackPanel = activeCanvas.Find("BackpackPanel")?.gameObject;
+            backpackUI.closeButton = activeCanvas.Find("BackpackPanel/CloseButton")?.GetComponent<Button>();
+            backpackUI.backpackIcon = activeCanvas.Find("BackpackPanel/BackpackInfo/BackpackIcon")?.GetComponent<Image>();
+            backpackUI.backpackName = activeCanvas.Find("BackpackPanel/BackpackInfo/BackpackName")?.GetComponent<Text>();
+            backpackUI.capacityText = activeCanvas.Find("BackpackPanel/BackpackInfo/CapacityText")?.GetComponent<Text>();
+            backpackUI.capacityBar = activeCanvas.Find("BackpackPanel/BackpackInfo/CapacityBarBg/CapacityBar")?.GetComponent<Image>();
+            backpackUI.itemListContainer = activeCanvas.Find("BackpackPanel/ItemScrollView/Content")?.GetComponent<RectTransform>();
+            backpackUI.itemSlotPrefab = activeCanvas.Find("ItemSlotPrefab")?.gameObject;
             if (isMobile && mobileControls != null)
             {
                 backpackUI.openButton = mobileControls.transform.Find("BackpackBtn")?.GetComponent<Button>();
@@ -202,35 +202,35 @@ public class GameSceneSetup : MonoBehaviour
             warehouseObj.AddComponent<WarehouseSystem>();
         }
 
-        WarehouseUI warehouseUI = canvasMobile.GetComponent<WarehouseUI>();
+        WarehouseUI warehouseUI = activeCanvas.GetComponent<WarehouseUI>();
         if (warehouseUI != null)
         {
-            warehouseUI.warehousePanel = canvasMobile.Find("WarehousePanel")?.gameObject;
-            warehouseUI.openButton = canvasMobile.Find("WarehouseButton")?.GetComponent<Button>();
-            warehouseUI.closeButton = canvasMobile.Find("WarehousePanel/CloseButton")?.GetComponent<Button>();
-            warehouseUI.gridContainer = canvasMobile.Find("WarehousePanel/GridContainer")?.GetComponent<RectTransform>();
-            warehouseUI.cellPrefab = canvasMobile.Find("WarehousePanel/CellPrefab")?.gameObject;
+            warehouseUI.warehousePanel = activeCanvas.Find("WarehousePanel")?.gameObject;
+            warehouseUI.openButton = activeCanvas.Find("WarehouseButton")?.GetComponent<Button>();
+            warehouseUI.closeButton = activeCanvas.Find("WarehousePanel/CloseButton")?.GetComponent<Button>();
+            warehouseUI.gridContainer = activeCanvas.Find("WarehousePanel/GridContainer")?.GetComponent<RectTransform>();
+            warehouseUI.cellPrefab = activeCanvas.Find("WarehousePanel/CellPrefab")?.gameObject;
 
             // 兼容仓库独立格子预制体（如果存在）
             if (warehouseUI.cellPrefab == null)
             {
-                warehouseUI.cellPrefab = canvasMobile.Find("CellPrefab")?.gameObject;
+                warehouseUI.cellPrefab = activeCanvas.Find("CellPrefab")?.gameObject;
             }
 
             // 如果仓库没有单独的格子预制体，则复用搜打物品格子的背景预制体
             if (warehouseUI.cellPrefab == null)
             {
-                Transform containerGrid = canvasMobile.Find("ContainerLootPanel/GridContainer");
+                Transform containerGrid = activeCanvas.Find("ContainerLootPanel/GridContainer");
                 if (containerGrid != null && containerGrid.childCount > 0)
                 {
                     warehouseUI.cellPrefab = containerGrid.GetChild(0).gameObject;
                 }
             }
 
-            warehouseUI.itemSlotPrefab = canvasMobile.Find("ItemSlotPrefab")?.gameObject;
+            warehouseUI.itemSlotPrefab = activeCanvas.Find("ItemSlotPrefab")?.gameObject;
             if (warehouseUI.itemSlotPrefab == null)
             {
-                warehouseUI.itemSlotPrefab = canvasMobile.Find("ItemSlotPrefab2")?.gameObject;
+                warehouseUI.itemSlotPrefab = activeCanvas.Find("ItemSlotPrefab2")?.gameObject;
             }
 
             // 注入仓库取出音效
@@ -245,27 +245,27 @@ public class GameSceneSetup : MonoBehaviour
             }
 
             // 注入仓库出售确认面板
-            warehouseUI.sellPanel = canvasMobile.Find("WarehousePanel/SellPanel")?.gameObject;
-            warehouseUI.sellItemIcon = canvasMobile.Find("WarehousePanel/SellPanel/SellItemIcon")?.GetComponent<Image>();
-            warehouseUI.sellItemName = canvasMobile.Find("WarehousePanel/SellPanel/SellItemName")?.GetComponent<Text>();
-            warehouseUI.sellItemValue = canvasMobile.Find("WarehousePanel/SellPanel/SellItemValue")?.GetComponent<Text>();
-            warehouseUI.sellItemQty = canvasMobile.Find("WarehousePanel/SellPanel/SellItemQty")?.GetComponent<Text>();
-            warehouseUI.sellOneButton = canvasMobile.Find("WarehousePanel/SellPanel/SellOneBtn")?.GetComponent<Button>();
-            warehouseUI.sellAllButton = canvasMobile.Find("WarehousePanel/SellPanel/SellAllBtn")?.GetComponent<Button>();
-            warehouseUI.cancelSellButton = canvasMobile.Find("WarehousePanel/SellPanel/CancelSellBtn")?.GetComponent<Button>();
+            warehouseUI.sellPanel = activeCanvas.Find("WarehousePanel/SellPanel")?.gameObject;
+            warehouseUI.sellItemIcon = activeCanvas.Find("WarehousePanel/SellPanel/SellItemIcon")?.GetComponent<Image>();
+            warehouseUI.sellItemName = activeCanvas.Find("WarehousePanel/SellPanel/SellItemName")?.GetComponent<Text>();
+            warehouseUI.sellItemValue = activeCanvas.Find("WarehousePanel/SellPanel/SellItemValue")?.GetComponent<Text>();
+            warehouseUI.sellItemQty = activeCanvas.Find("WarehousePanel/SellPanel/SellItemQty")?.GetComponent<Text>();
+            warehouseUI.sellOneButton = activeCanvas.Find("WarehousePanel/SellPanel/SellOneBtn")?.GetComponent<Button>();
+            warehouseUI.sellAllButton = activeCanvas.Find("WarehousePanel/SellPanel/SellAllBtn")?.GetComponent<Button>();
+            warehouseUI.cancelSellButton = activeCanvas.Find("WarehousePanel/SellPanel/CancelSellBtn")?.GetComponent<Button>();
         }
 
         // 搜打面板
-        ContainerLootUI containerLootUI = canvasMobile.GetComponent<ContainerLootUI>();
+        ContainerLootUI containerLootUI = activeCanvas.GetComponent<ContainerLootUI>();
         if (containerLootUI != null)
         {
-            containerLootUI.containerPanel = canvasMobile.Find("ContainerLootPanel")?.gameObject;
-            containerLootUI.closeButton = canvasMobile.Find("ContainerLootPanel/CloseButton")?.GetComponent<Button>();
-            containerLootUI.gridContainer = canvasMobile.Find("ContainerLootPanel/GridContainer")?.GetComponent<RectTransform>();
-            containerLootUI.cellPrefab = canvasMobile.Find("CellPrefab")?.gameObject;
+            containerLootUI.containerPanel = activeCanvas.Find("ContainerLootPanel")?.gameObject;
+            containerLootUI.closeButton = activeCanvas.Find("ContainerLootPanel/CloseButton")?.GetComponent<Button>();
+            containerLootUI.gridContainer = activeCanvas.Find("ContainerLootPanel/GridContainer")?.GetComponent<RectTransform>();
+            containerLootUI.cellPrefab = activeCanvas.Find("CellPrefab")?.gameObject;
             // ItemSlotPrefab2 位于根 Canvas 下（非 GridContainer 子节点），按名称精确查找
-            containerLootUI.itemSlotPrefab = canvasMobile.Find("ItemSlotPrefab2")?.gameObject;
-            containerLootUI.statusText = canvasMobile.Find("ContainerLootPanel/StatusText")?.GetComponent<Text>();
+            containerLootUI.itemSlotPrefab = activeCanvas.Find("ItemSlotPrefab2")?.gameObject;
+            containerLootUI.statusText = activeCanvas.Find("ContainerLootPanel/StatusText")?.GetComponent<Text>();
         }
 
         // 逻辑组件注入
@@ -282,46 +282,46 @@ public class GameSceneSetup : MonoBehaviour
             shotAudioSource.playOnAwake = false;
             shooting.shotSound = shotAudioSource;
             shooting.bulletHoleMaterial = bulletHoleMat;
-            shooting.ammoText = canvasMobile.Find("AmmoText")?.GetComponent<Text>();
+            shooting.ammoText = activeCanvas.Find("AmmoText")?.GetComponent<Text>();
             shooting.currentAmmo = shooting.magazineSize;
         }
 
         // 菜单组件注入
-        StartMenu startMenu = canvasMobile.GetComponent<StartMenu>();
+        StartMenu startMenu = activeCanvas.GetComponent<StartMenu>();
         if (startMenu == null)
         {
-            startMenu = canvasMobile.gameObject.AddComponent<StartMenu>();
+            startMenu = activeCanvas.gameObject.AddComponent<StartMenu>();
         }
 
-        Transform startPanelTrans = canvasMobile.Find("StartPanel");
+        Transform startPanelTrans = activeCanvas.Find("StartPanel");
         startMenu.startPanel = startPanelTrans?.gameObject;
         startMenu.startButton = startPanelTrans?.Find("StartButton")?.GetComponent<Button>();
         startMenu.clearCoinsButton = startPanelTrans?.Find("ClearCoinsButton")?.GetComponent<Button>();
         startMenu.menuMusic = bgmPlayer?.GetComponent<AudioSource>();
         startMenu.videoPlayer = startPanelTrans?.GetComponent<VideoPlayer>();
         // 注入战局中的 UI 引用
-        startMenu.gameCoinText = canvasMobile.Find("CoinText")?.gameObject;
+        startMenu.gameCoinText = activeCanvas.Find("CoinText")?.gameObject;
         startMenu.mobileControls = isMobile ? mobileControls?.gameObject : null;
-        startMenu.healthBar = canvasMobile.Find("PlayerHealthBar")?.gameObject;
-        startMenu.ammoText = canvasMobile.Find("AmmoText")?.gameObject;
+        startMenu.healthBar = activeCanvas.Find("PlayerHealthBar")?.gameObject;
+        startMenu.ammoText = activeCanvas.Find("AmmoText")?.gameObject;
         startMenu.devInfoButton = null;
 
-        startMenu.confirmClearPanel = canvasMobile.Find("ConfirmClearPanel")?.gameObject;
-        startMenu.confirmClearButton = canvasMobile.Find("ConfirmClearPanel/ConfirmBtn")?.GetComponent<Button>();
-        startMenu.cancelClearButton = canvasMobile.Find("ConfirmClearPanel/CancelBtn")?.GetComponent<Button>();
+        startMenu.confirmClearPanel = activeCanvas.Find("ConfirmClearPanel")?.gameObject;
+        startMenu.confirmClearButton = activeCanvas.Find("ConfirmClearPanel/ConfirmBtn")?.GetComponent<Button>();
+        startMenu.cancelClearButton = activeCanvas.Find("ConfirmClearPanel/CancelBtn")?.GetComponent<Button>();
 
         // 设置面板与移动端FPS设置注入
-        startMenu.settingsButton = canvasMobile.Find("SettingsButton")?.GetComponent<Button>();
-        startMenu.settingsPanel = canvasMobile.Find("SettingsPanel")?.gameObject;
-        startMenu.settingsBackButton = canvasMobile.Find("SettingsPanel/BackButton")?.GetComponent<Button>();
-        startMenu.fpsButton = canvasMobile.Find("SettingsPanel/FpsButton")?.GetComponent<Button>();
-        startMenu.fpsButtonText = canvasMobile.Find("SettingsPanel/FpsButton/Text")?.GetComponent<Text>();
-        startMenu.fpsDropdown = canvasMobile.Find("SettingsPanel/FpsDropdown")?.gameObject;
-        startMenu.fpsConfirmPanel = canvasMobile.Find("SettingsPanel/FpsConfirmPanel")?.gameObject;
-        startMenu.fpsApplyButton = canvasMobile.Find("SettingsPanel/FpsConfirmPanel/ApplyBtn")?.GetComponent<Button>();
-        startMenu.fpsCancelButton = canvasMobile.Find("SettingsPanel/FpsConfirmPanel/CancelBtn")?.GetComponent<Button>();
+        startMenu.settingsButton = activeCanvas.Find("SettingsButton")?.GetComponent<Button>();
+        startMenu.settingsPanel = activeCanvas.Find("SettingsPanel")?.gameObject;
+        startMenu.settingsBackButton = activeCanvas.Find("SettingsPanel/BackButton")?.GetComponent<Button>();
+        startMenu.fpsButton = activeCanvas.Find("SettingsPanel/FpsButton")?.GetComponent<Button>();
+        startMenu.fpsButtonText = activeCanvas.Find("SettingsPanel/FpsButton/Text")?.GetComponent<Text>();
+        startMenu.fpsDropdown = activeCanvas.Find("SettingsPanel/FpsDropdown")?.gameObject;
+        startMenu.fpsConfirmPanel = activeCanvas.Find("SettingsPanel/FpsConfirmPanel")?.gameObject;
+        startMenu.fpsApplyButton = activeCanvas.Find("SettingsPanel/FpsConfirmPanel/ApplyBtn")?.GetComponent<Button>();
+        startMenu.fpsCancelButton = activeCanvas.Find("SettingsPanel/FpsConfirmPanel/CancelBtn")?.GetComponent<Button>();
 
-        Transform fpsDropdownTrans = canvasMobile.Find("SettingsPanel/FpsDropdown");
+        Transform fpsDropdownTrans = activeCanvas.Find("SettingsPanel/FpsDropdown");
         if (fpsDropdownTrans != null)
         {
             System.Collections.Generic.List<Button> optionBtnsList = new System.Collections.Generic.List<Button>();
@@ -334,10 +334,10 @@ public class GameSceneSetup : MonoBehaviour
         }
 
         // 地图选择组件注入
-        MapSelection mapSelection = canvasMobile.GetComponent<MapSelection>();
+        MapSelection mapSelection = activeCanvas.GetComponent<MapSelection>();
         if (mapSelection == null)
         {
-            mapSelection = canvasMobile.gameObject.AddComponent<MapSelection>();
+            mapSelection = activeCanvas.gameObject.AddComponent<MapSelection>();
         }
 
         Transform mapSelectPanelTrans = startPanelTrans?.Find("MapSelectPanel");
@@ -359,7 +359,7 @@ public class GameSceneSetup : MonoBehaviour
 
         // 注入金币面板引用
         GameManager gm = gameManager.GetComponent<GameManager>();
-        gm.coinText = canvasMobile.Find("CoinText")?.GetComponent<Text>();
+        gm.coinText = activeCanvas.Find("CoinText")?.GetComponent<Text>();
         gm.menuCoinText = startPanelTrans?.Find("TotalCoinText")?.GetComponent<Text>();
 
         // 注入传送门引用
@@ -406,15 +406,15 @@ public class GameSceneSetup : MonoBehaviour
         }
 
         // 注入开发者信息 UI 引用
-        Transform devInfoControllerTrans = canvasMobile.Find("SettingsPanel/DevInfoController");
+        Transform devInfoControllerTrans = activeCanvas.Find("SettingsPanel/DevInfoController");
         if (devInfoControllerTrans != null)
         {
             DevInfoController devInfoController = devInfoControllerTrans.GetComponent<DevInfoController>();
             if (devInfoController != null)
             {
-                devInfoController.infoPanel = canvasMobile.Find("SettingsPanel/DevInfoPanel")?.gameObject;
-                devInfoController.openButton = canvasMobile.Find("SettingsPanel/DevInfoButton")?.GetComponent<Button>();
-                devInfoController.closeButton = canvasMobile.Find("SettingsPanel/DevInfoPanel/CloseBtn")?.GetComponent<Button>();
+                devInfoController.infoPanel = activeCanvas.Find("SettingsPanel/DevInfoPanel")?.gameObject;
+                devInfoController.openButton = activeCanvas.Find("SettingsPanel/DevInfoButton")?.GetComponent<Button>();
+                devInfoController.closeButton = activeCanvas.Find("SettingsPanel/DevInfoPanel/CloseBtn")?.GetComponent<Button>();
             }
         }
 
@@ -455,11 +455,11 @@ public class GameSceneSetup : MonoBehaviour
         }
 
         // 10. FPS 计数器回退（防止 FPSDisplay 没绑定）
-        FPSDisplay fpsDisplay = canvasMobile.GetComponent<FPSDisplay>();
+        FPSDisplay fpsDisplay = activeCanvas.GetComponent<FPSDisplay>();
         if (fpsDisplay == null)
         {
-            fpsDisplay = canvasMobile.gameObject.AddComponent<FPSDisplay>();
+            fpsDisplay = activeCanvas.gameObject.AddComponent<FPSDisplay>();
         }
-        fpsDisplay.fpsText = canvasMobile.Find("FPSText")?.GetComponent<Text>();
+        fpsDisplay.fpsText = activeCanvas.Find("FPSText")?.GetComponent<Text>();
     }
 }
