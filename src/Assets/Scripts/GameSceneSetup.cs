@@ -25,19 +25,19 @@ public class GameSceneSetup : MonoBehaviour
 
         // ====== 如果直接进入游戏场景，手动执行游戏初始化 ======
         
-        // 1. 防重复初始化检查： 如果场景中已经存在了玩家，说明已经初始化过了，直接跳过
+        // 防重复初始化检查： 如果场景中已经存在了玩家，说明已经初始化过了，直接跳过
         if (GameObject.Find("Player") != null)
             return;
 
-        // 2. 验证预设是否存在，不存在则直接跳过
+        // 验证预设是否存在，不存在则直接跳过
         if (gameRootPrefab == null)
             return;
 
-        // 1. 实例化游戏根实例（如果实例不存在）
+        // 实例化游戏根实例（如果实例不存在）
         GameObject gameRoot = Instantiate(gameRootPrefab);
         gameRoot.name = "GameRoot";
 
-        // 2. 销毁不属于当前游戏实例的摄像头（解决多余 Audio Listener 及视角冲突）
+        // 销毁不属于当前游戏实例的摄像头（解决多余 Audio Listener 及视角冲突）
         Camera[] allCameras = Object.FindObjectsOfType<Camera>();
         foreach (var cam in allCameras)
         {
@@ -47,14 +47,14 @@ public class GameSceneSetup : MonoBehaviour
             }
         }
 
-        // 3. 搜寻游戏内核心组件
+        // 搜寻游戏内核心组件
         Transform player = gameRoot.transform.Find("Player");
         Transform gameManager = gameRoot.transform.Find("GameManager");
         Transform mobileControls = gameRoot.transform.Find("MobileControls");
         Transform exitPortal = gameRoot.transform.Find("ExitPortal");
         Transform bgmPlayer = gameRoot.transform.Find("BGMPlayer");
 
-        // 4. 根据平台激活相应的 Canvas
+        // 根据平台激活相应的 Canvas
         bool isMobile = PlatformUIManager.IsMobile;
         Transform activeCanvas = isMobile ? gameRoot.transform.Find("Canvas_Mobile") : gameRoot.transform.Find("Canvas_PC");
         if (activeCanvas == null)
@@ -77,7 +77,7 @@ public class GameSceneSetup : MonoBehaviour
             }
         }
 
-        // 5. 注入玩家 UI
+        // 注入玩家 UI
         PlayerController pc = player.GetComponent<PlayerController>();
 
         // 引用玩家血量 UI
@@ -94,7 +94,7 @@ public class GameSceneSetup : MonoBehaviour
 
         pc.UpdateHealthBar();
 
-        // 5.5 初始跑步和行走音效设置
+        // 初始跑步和行走音效设置
         AudioClip walkClip = Resources.Load<AudioClip>("Audio/walk");
         AudioClip runClip = Resources.Load<AudioClip>("Audio/run");
 
@@ -119,7 +119,7 @@ public class GameSceneSetup : MonoBehaviour
         pc.walkAudio = walkAudioSource;
         pc.runAudio = runAudioSource;
 
-        // 5.8 从 Resources 加载搜索相关音效
+        // 从 Resources 加载搜索相关音效
         ContainerLootUI lootUI = activeCanvas.GetComponent<ContainerLootUI>();
         if (lootUI != null)
         {
@@ -155,7 +155,7 @@ public class GameSceneSetup : MonoBehaviour
             }
         }
 
-        // 6. 搜寻并注入 InventorySystem 及背包UI与容器搜打 UI
+        // 搜寻并注入 InventorySystem 及背包UI与容器搜打 UI
         InventorySystem inventorySystem = player.GetComponent<InventorySystem>();
         if (inventorySystem == null)
         {
@@ -164,8 +164,6 @@ public class GameSceneSetup : MonoBehaviour
 
         // 加载简易帆布背包作为默认背包
         BackpackData normalBackpack = Resources.Load<BackpackData>("ScriptableObjects/Backpacks/简易帆布背包");
-        if (normalBackpack == null)
-            normalBackpack = Resources.Load<BackpackData>("ScriptableObjects/Backpacks/简易帆布背包");
 
         if (inventorySystem.equippedBackpack == null && normalBackpack != null)
             inventorySystem.equippedBackpack = normalBackpack;
@@ -418,7 +416,7 @@ public class GameSceneSetup : MonoBehaviour
             }
         }
 
-        // 7. 玩家生成位置
+        // 玩家生成位置
         if (player != null)
         {
             CharacterController cc = player.GetComponent<CharacterController>();
@@ -434,7 +432,7 @@ public class GameSceneSetup : MonoBehaviour
             }
         }
 
-        // 8. 传送门处理
+        // 传送门处理
         if (staticPortal != null)
         {
             staticPortal.GetComponent<ExitPortal>().player = player;
@@ -448,13 +446,13 @@ public class GameSceneSetup : MonoBehaviour
             exitPortal.position = exitPortalPosition;
         }
 
-        // 9. 刷新金币显示
+        // 刷新金币显示
         if (gm != null)
         {
             gm.RefreshTotalCoins();
         }
 
-        // 10. FPS 计数器回退（防止 FPSDisplay 没绑定）
+        // FPS 计数器回退（防止 FPSDisplay 没绑定）
         FPSDisplay fpsDisplay = activeCanvas.GetComponent<FPSDisplay>();
         if (fpsDisplay == null)
         {
