@@ -36,7 +36,7 @@ public class InventorySystem : MonoBehaviour
         // 如果未装备背包，使用默认的简易帆布背包
         if (equippedBackpack == null)
         {
-            BackpackData normalBackpack = Resources.Load<BackpackData>("ScriptableObjects/Backpacks" + "/" + @"简易帆布背包");
+            BackpackData normalBackpack = Resources.Load<BackpackData>("ScriptableObjects/Backpacks/简易帆布背包");
             if (normalBackpack != null)
             {
                 equippedBackpack = normalBackpack;
@@ -114,8 +114,7 @@ public class InventorySystem : MonoBehaviour
         equippedBackpack = newBackpack;
 
         // 持久化存储背包等级名
-        const string key = "EquippedBackpack";
-        PlayerPrefs.SetString(key, newBackpack.backpackName);
+        PlayerPrefs.SetString("EquippedBackpack", newBackpack.backpackName);
         PlayerPrefs.Save();
     }
 
