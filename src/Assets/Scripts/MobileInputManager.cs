@@ -65,7 +65,6 @@ public class MobileInputManager : MonoBehaviour
 
             Vector2 mousePos = Input.mousePosition;
             bool mouseDown = Input.GetMouseButtonDown(0) || Input.GetMouseButtonDown(1);
-            bool mouseHeld = Input.GetMouseButton(0) || Input.GetMouseButton(1);
             bool mouseUp = Input.GetMouseButtonUp(0) || Input.GetMouseButtonUp(1);
 
             if (mouseDown)
